@@ -320,7 +320,7 @@ namespace ix_printer_dev
 
                 // Success needs both Status and a module flag equal to exactly 1. A null Data
                 // counts as failure.
-                if (response.Status && response.Data?.ModulAdisyonix == 1)
+                if (response.Status && response.Data?.ModulWelronex == 1)
                 {
                     Properties.Settings.Default.ApiKey = kod;
 

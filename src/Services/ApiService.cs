@@ -30,7 +30,7 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<AboneKontrolResponse> AboneKontrol(string apiKey)
         {
-            var url = "https://print-api.example/ix/printer/abone/kontrol";
+            var url = Properties.Settings.Default.ApiUrl + "/abone/kontrol";
 
             // The body is built by hand, so every string value must pass through EscapeJsonString.
             // A null or empty key is sent as "" rather than failing here.
@@ -201,7 +201,7 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<YaziciEkleResponse> YazicilariEkle(string token, List<string> yazicilar)
         {
-            var url = "https://print-api.example/ix/printer/yazici/ekle";
+            var url = Properties.Settings.Default.ApiUrl + "/yazici/ekle";
 
             var yazicilarJson = new StringBuilder();
             yazicilarJson.Append("[");
@@ -337,7 +337,7 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<KuyrukBekleyenlerResponse> BekleyenIsleriGetir(string token, int limit = 50)
         {
-            var url = "https://print-api.example/ix/printer/kuyruk/bekleyenler";
+            var url = Properties.Settings.Default.ApiUrl + "/kuyruk/bekleyenler";
 
             var jsonBody = "{\"token\":\"" + EscapeJsonString(token) + "\",\"limit\":" + limit + "}";
 
@@ -463,7 +463,7 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<KuyrukOnayResponse> IsleriOnayla(string token, List<string> uuids)
         {
-            var url = "https://print-api.example/ix/printer/kuyruk/onayla";
+            var url = Properties.Settings.Default.ApiUrl + "/kuyruk/onayla";
 
             var uuidsJson = new StringBuilder();
             uuidsJson.Append("[");
@@ -539,7 +539,7 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<KuyrukOnayResponse> IsleriGeriKoy(string token, List<string> uuids)
         {
-            var url = "https://print-api.example/ix/printer/kuyruk/geri-koy";
+            var url = Properties.Settings.Default.ApiUrl + "/kuyruk/geri-koy";
 
             var uuidsJson = new StringBuilder();
             uuidsJson.Append("[");

@@ -28,10 +28,10 @@ namespace ix_printer_dev.Services
         /// </summary>
         public async Task<UpdateCheckResponse> CheckForUpdate()
         {
-            // Queries the fixed endpoint and posts the running build number with the printer key;
+            // Queries the UpdateUrl endpoint and posts the running build number with the printer key;
             // every failure comes back as a response with Status and UpdateAvailable false rather
             // than as an exception.
-            string apiUrl = "https://printer.example/ix/printer/update/check";
+            string apiUrl = Properties.Settings.Default.UpdateUrl;
             string apiKey = Properties.Settings.Default.ApiKey ?? "";
 
             // Keys shorter than 8 characters are rejected locally, so no request is sent and the

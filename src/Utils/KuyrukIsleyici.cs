@@ -1,0 +1,3 @@
+namespace ix_printer_dev.Utils
+{
+}
