@@ -181,10 +181,10 @@ namespace ix_printer_dev
                 int cursor = txtAboneKodu.SelectionStart;
                 
                 // A '*' in the box means it held the masked form before the edit. The change is
-                // worked out from how much shorter the text got compared with the backing key.
+                // worked out from how much shorter or longer the text got than the backing key.
                 if (text.Contains("*"))
                 {
-                    // Deletion occurred in the masked string
+                    // Deletion or insertion occurred in the masked string
                     int unmaskedCount = 4;
                     // For example, an 8-character key shown as "abcd****" with one character
                     // deleted leaves 7 characters, so deleteCount is 1.
@@ -201,6 +201,13 @@ namespace ix_printer_dev
                             if (actualCursor <= _actualApiKey.Length)
                                 _actualApiKey = _actualApiKey.Remove(actualCursor, deleteCount);
                         }
+                    }
+                    else if (deleteCount < 0)
+                    {
+                        // Typing or paste: the new characters end at the caret, as in the
+                        // unmasked branch below.
+                        int insertIndex = Math.Max(0, cursor + deleteCount);
+                        _actualApiKey = _actualApiKey.Insert(insertIndex, text.Substring(insertIndex, -deleteCount));
                     }
                 }
                 else
