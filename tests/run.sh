@@ -4,6 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/ix_printer_dev.Tests -nologo -v q
 BIN=tests/ix_printer_dev.Tests/bin/Debug/net48
+bash stubs/host.sh "$BIN"
 RUNNER=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 set +e
 xvfb-run -a mono "$RUNNER" "$BIN/ix_printer_dev.Tests.dll" -noshadow | tee /tmp/ix-xunit.log

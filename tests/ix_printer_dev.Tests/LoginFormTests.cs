@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using ix_printer_dev.Properties;
 using Xunit;
 
 namespace ix_printer_dev.Tests
@@ -38,6 +39,46 @@ namespace ix_printer_dev.Tests
                 Assert.Equal("abcdefgh12", Yardimci.Alan<string>(form, "_actualApiKey"));
                 Assert.Equal("abcd******", kutu.Text);
             }
+        }
+
+        private static string Baglan(LoginForm form, string anahtar)
+        {
+            var kutu = Yardimci.Alan<TextBox>(form, "txtAboneKodu");
+            var buton = Yardimci.Alan<Button>(form, "btnBaglan");
+            var hata = Yardimci.Alan<Label>(form, "lblHata");
+            kutu.Text = "";
+            kutu.Text = anahtar;
+            buton.PerformClick();
+            Assert.True(Yardimci.Bekle(() => hata.Visible && buton.Enabled), "no answer on the form");
+            return hata.Text;
+        }
+
+        [Fact]
+        public void BosVeKisaAnahtarSunucuyaGitmedenReddedilir()
+        {
+            using (var form = new LoginForm())
+            {
+                form.Show();
+                Assert.Equal("Lütfen API Key giriniz", Baglan(form, ""));
+                Assert.Equal("API Key en az 8 karakter olmalıdır", Baglan(form, "abcde"));
+            }
+        }
+
+        [Fact]
+        public void AboneligiReddedilenAnahtarKaydedilmez()
+        {
+            Settings.Default.ApiKey = Settings.Default.AboneNo = Settings.Default.ApiToken = "";
+            Settings.Default.Save();
+            using (new Sunucu())
+            using (var form = new LoginForm())
+            {
+                form.Show();
+                Assert.StartsWith("Abonelik doğrulanamadı", Baglan(form, "abcdefgh12"));
+                Assert.NotEqual(DialogResult.OK, form.DialogResult);
+                Assert.Null(form.ApiKey);
+            }
+            Settings.Default.Reload();
+            Assert.Equal("", Settings.Default.ApiKey + Settings.Default.AboneNo + Settings.Default.ApiToken);
         }
     }
 }
