@@ -9,6 +9,8 @@ namespace ix_printer_dev
 
         // UI Controls
         private Label lblBaslik;
+        private ListBox lstIslemler;
+        private Timer tmrKuyruk;
         private Button btnAyarlar;
         private Button btnOnizleme;
         private Panel pnlAltCizgi;
@@ -25,7 +27,10 @@ namespace ix_printer_dev
 
         private void InitializeComponent()
         {
+            components = new System.ComponentModel.Container();
             lblBaslik = new Label();
+            lstIslemler = new ListBox();
+            tmrKuyruk = new Timer(components);
             btnAyarlar = new Button();
             btnOnizleme = new Button();
             pnlAltCizgi = new Panel();
@@ -40,6 +45,22 @@ namespace ix_printer_dev
             lblBaslik.TabIndex = 0;
             lblBaslik.Text = "Yazıcı Servisi";
             lblBaslik.TextAlign = ContentAlignment.MiddleCenter;
+
+            // lstIslemler
+            lstIslemler.BackColor = Color.White;
+            lstIslemler.BorderStyle = BorderStyle.FixedSingle;
+            lstIslemler.Font = new Font("Segoe UI", 9F);
+            lstIslemler.ForeColor = Color.FromArgb(71, 85, 105); // MetinOrta
+            lstIslemler.HorizontalScrollbar = true;
+            lstIslemler.IntegralHeight = false;
+            lstIslemler.Location = new Point(35, 80);
+            lstIslemler.Name = "lstIslemler";
+            lstIslemler.Size = new Size(440, 305);
+            lstIslemler.TabIndex = 1;
+
+            // tmrKuyruk - kuyruk her 5 saniyede bir yoklanır
+            tmrKuyruk.Interval = 5000;
+            tmrKuyruk.Tick += tmrKuyruk_Tick;
 
             // btnOnizleme
             btnOnizleme.BackColor = Color.FromArgb(59, 130, 246); // Mavi
@@ -86,6 +107,7 @@ namespace ix_printer_dev
             ClientSize = new Size(510, 520);
             Controls.Add(btnAyarlar);
             Controls.Add(btnOnizleme);
+            Controls.Add(lstIslemler);
             Controls.Add(lblBaslik);
             Controls.Add(pnlAltCizgi);
             Font = new Font("Segoe UI", 9F);
@@ -94,6 +116,7 @@ namespace ix_printer_dev
             Name = "MainForm";
             StartPosition = FormStartPosition.CenterScreen;
             Text = "Yazıcı Servisi";
+            Load += MainForm_Load;
             ResumeLayout(false);
         }
 

@@ -42,6 +42,13 @@ namespace ix_printer_dev.Tests
             return true;
         }
 
+        /// <summary>Waits for an async call as the UI thread does, pumping messages meanwhile.</summary>
+        public static T Sonuc<T>(System.Threading.Tasks.Task<T> gorev)
+        {
+            Assert.True(Bekle(() => gorev.IsCompleted, 60000), "the call did not finish");
+            return gorev.GetAwaiter().GetResult();
+        }
+
         /// <summary>
         /// Runs the action; every window that opens while it runs is handed to the handler, as a
         /// user would answer it.
