@@ -10,6 +10,7 @@ namespace ix_printer_dev
         // UI Controls
         private Label lblBaslik;
         private ListBox lstIslemler;
+        private ProgressBar prgGuncelleme;
         private Timer tmrKuyruk;
         private Button btnAyarlar;
         private Button btnOnizleme;
@@ -30,6 +31,7 @@ namespace ix_printer_dev
             components = new System.ComponentModel.Container();
             lblBaslik = new Label();
             lstIslemler = new ListBox();
+            prgGuncelleme = new ProgressBar();
             tmrKuyruk = new Timer(components);
             btnAyarlar = new Button();
             btnOnizleme = new Button();
@@ -55,8 +57,15 @@ namespace ix_printer_dev
             lstIslemler.IntegralHeight = false;
             lstIslemler.Location = new Point(35, 80);
             lstIslemler.Name = "lstIslemler";
-            lstIslemler.Size = new Size(440, 305);
+            lstIslemler.Size = new Size(440, 285);
             lstIslemler.TabIndex = 1;
+
+            // prgGuncelleme - yalnızca güncelleme indirilirken görünür
+            prgGuncelleme.Location = new Point(35, 372);
+            prgGuncelleme.Name = "prgGuncelleme";
+            prgGuncelleme.Size = new Size(440, 18);
+            prgGuncelleme.TabIndex = 5;
+            prgGuncelleme.Visible = false;
 
             // tmrKuyruk - kuyruk her 5 saniyede bir yoklanır
             tmrKuyruk.Interval = 5000;
@@ -108,6 +117,7 @@ namespace ix_printer_dev
             Controls.Add(btnAyarlar);
             Controls.Add(btnOnizleme);
             Controls.Add(lstIslemler);
+            Controls.Add(prgGuncelleme);
             Controls.Add(lblBaslik);
             Controls.Add(pnlAltCizgi);
             Font = new Font("Segoe UI", 9F);

@@ -1,13 +1,16 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ix_printer_dev.Printing;
+using ix_printer_dev.Properties;
+using ix_printer_dev.Services;
 using ix_printer_dev.Utils;
 
 namespace ix_printer_dev
 {
     /// <summary>
-    /// Ana pencere: bulut kuyruğundaki işleri yazdırır ve yapılanları listeler; ayarlar ve fiş
-    /// önizleme buradan açılır.
+    /// Ana pencere: açılışta yazıcıları kaydeder ve güncellemeyi denetler, bulut kuyruğundaki
+    /// işleri yazdırır ve yapılanları listeler; ayarlar ve fiş önizleme buradan açılır.
     /// </summary>
     public partial class MainForm : Form
     {
@@ -23,10 +26,73 @@ namespace ix_printer_dev
             InitializeComponent();
         }
 
-        private void MainForm_Load(object sender, EventArgs e)
+        private async void MainForm_Load(object sender, EventArgs e)
         {
             tmrKuyruk.Start();
             tmrKuyruk_Tick(tmrKuyruk, EventArgs.Empty);
+            await YazicilariKaydetAsync();
+            await GuncellemeDenetleAsync();
+        }
+
+        /// <summary>
+        /// Sends the printers installed on this machine to the server under the saved token.
+        /// </summary>
+        private async Task YazicilariKaydetAsync()
+        {
+            using (var api = new ApiService())
+            {
+                var yanit = await api.YazicilariEkle(Settings.Default.ApiToken, ApiService.GetInstalledPrinters());
+                if (yanit.Status && yanit.Data != null)
+                    Yaz($"Yazıcılar kaydedildi: {yanit.Data.EklenenYaziciSayisi} yeni ({string.Join(", ", yanit.Data.Yazicilar ?? new string[0])})");
+                else
+                    Yaz("Yazıcılar kaydedilemedi: " + yanit.Msg);
+            }
+        }
+
+        /// <summary>
+        /// Offers a newer version; on yes it is downloaded with progress, and applied only when
+        /// its hash matches. A failed check is one line in the list.
+        /// </summary>
+        private async Task GuncellemeDenetleAsync()
+        {
+            using (var guncelleme = new UpdateService())
+            {
+                var yanit = await guncelleme.CheckForUpdate();
+                if (!yanit.Status)
+                {
+                    Yaz("Güncelleme denetlenemedi: " + yanit.Msg);
+                    return;
+                }
+                if (!yanit.UpdateAvailable || !guncelleme.IsNewerVersion(yanit.Version)) return;
+
+                if (MessageBox.Show(this,
+                        $"Yeni sürüm mevcut: {yanit.Version} (kurulu: {AppInfo.Version})\n\nŞimdi güncellemek ister misiniz?",
+                        "Güncelleme", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                    return;
+
+                prgGuncelleme.Value = 0;
+                prgGuncelleme.Visible = true;
+                try
+                {
+                    string zip = await guncelleme.DownloadUpdate(yanit.DownloadUrl, yanit.Version, yuzde => prgGuncelleme.Value = yuzde);
+                    if (!guncelleme.VerifyHash(zip, yanit.Hash))
+                    {
+                        MessageBox.Show(this, "İndirilen güncelleme doğrulanamadı, uygulanmadı.", "Güncelleme",
+                            MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return;
+                    }
+                    guncelleme.ApplyUpdate(zip);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, "Güncelleme hatası:\n" + ex.Message, "Güncelleme",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                finally
+                {
+                    prgGuncelleme.Visible = false;
+                }
+            }
         }
 
         private async void tmrKuyruk_Tick(object sender, EventArgs e)
