@@ -214,7 +214,7 @@ namespace ix_printer_dev.Printing
             if (kurusKisim > 0)
             {
                 // Kuruş is written only when it is non-zero. For example, 25.50 becomes "YirmiBeş
-                // TL EllKr".
+                // TL ElliKr".
                 sonuc += " " + SayiyiYaziyaCevir(kurusKisim, birler, onlar) + "Kr";
             }
 
