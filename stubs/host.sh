@@ -11,6 +11,7 @@
 # IX_STUB_DIR (default /tmp/ix-stubs) holds the printed jobs and logs, IX_API_PORT (8780) is the
 # print server's port, and IX_RELEASE_ZIP with IX_RELEASE_VERSION give it a release to offer.
 set -euo pipefail
+export PATH="$PATH:/usr/sbin:/sbin"
 HERE=$(cd "$(dirname "$0")" && pwd)
 RUN=${IX_STUB_DIR:-/tmp/ix-stubs}
 PORT=${IX_API_PORT:-8780}
