@@ -25,10 +25,7 @@ namespace ix_printer_dev.Tests
 
         public Sunucu(string surumZip, string surum)
         {
-            var dinleyici = new TcpListener(IPAddress.Loopback, 0);
-            dinleyici.Start();
-            int port = ((IPEndPoint)dinleyici.LocalEndpoint).Port;
-            dinleyici.Stop();
+            int port = Yardimci.BosPort();
 
             string args = $"\"{Path.Combine(Cihaz.Stubs, "print_server.py")}\" --port {port}";
             if (surumZip != null) args += $" --release-zip \"{surumZip}\" --release-version {surum}";

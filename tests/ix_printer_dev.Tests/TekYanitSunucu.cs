@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -20,10 +19,7 @@ namespace ix_printer_dev.Tests
 
         public TekYanitSunucu(int durum, string yanit)
         {
-            var bos = new TcpListener(IPAddress.Loopback, 0);
-            bos.Start();
-            Adres = $"http://127.0.0.1:{((IPEndPoint)bos.LocalEndpoint).Port}/";
-            bos.Stop();
+            Adres = $"http://127.0.0.1:{Yardimci.BosPort()}/";
             _dinleyici.Prefixes.Add(Adres);
             _dinleyici.Start();
             new Thread(() =>

@@ -22,11 +22,14 @@ namespace ix_printer_dev.Tests
             return (T)alan.GetValue(nesne);
         }
 
-        public static object Cagir(object nesne, string ad, params object[] args)
+        /// <summary>A loopback port that nothing listens on now.</summary>
+        public static int BosPort()
         {
-            var tip = nesne as Type ?? nesne.GetType();
-            var metot = tip.GetMethod(ad, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-            return metot.Invoke(nesne is Type ? null : nesne, args);
+            var dinleyici = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            dinleyici.Start();
+            int port = ((System.Net.IPEndPoint)dinleyici.LocalEndpoint).Port;
+            dinleyici.Stop();
+            return port;
         }
 
         /// <summary>Pumps the message loop until the condition holds or the time runs out.</summary>
