@@ -180,9 +180,20 @@ namespace ix_printer_dev
                 string text = txtAboneKodu.Text;
                 int cursor = txtAboneKodu.SelectionStart;
                 
+                // A selection replaced by typing or paste: before the edit the box showed the
+                // masked key. Text that still matches it before the caret, and all text after
+                // the caret, was kept; the key's characters in between give way to the new text.
+                string shown = GetMaskedApiKey(_actualApiKey);
+                int start = 0;
+                while (start < cursor && start < shown.Length && shown[start] == text[start]) start++;
+                int kept = text.Length - cursor;
+                if (start < cursor && start + kept < shown.Length)
+                {
+                    _actualApiKey = _actualApiKey.Substring(0, start) + text.Substring(start, cursor - start) + _actualApiKey.Substring(_actualApiKey.Length - kept);
+                }
                 // A '*' in the box means it held the masked form before the edit. The change is
                 // worked out from how much shorter or longer the text got than the backing key.
-                if (text.Contains("*"))
+                else if (text.Contains("*"))
                 {
                     // Deletion or insertion occurred in the masked string
                     int unmaskedCount = 4;

@@ -38,6 +38,12 @@ namespace ix_printer_dev.Tests
                 kutu.SelectedText = "";
                 Assert.Equal("abcdefgh12", Yardimci.Alan<string>(form, "_actualApiKey"));
                 Assert.Equal("abcd******", kutu.Text);
+
+                // A new key typed over the selected old one replaces it.
+                kutu.SelectAll();
+                kutu.SelectedText = "z";
+                Yaz(kutu, "yxwvuts98");
+                Assert.Equal("zyxwvuts98", Yardimci.Alan<string>(form, "_actualApiKey"));
             }
         }
 
