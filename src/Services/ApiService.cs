@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using ix_printer_dev.Models;
@@ -55,11 +56,17 @@ namespace ix_printer_dev.Services
                 // length would cut the body off.
                 request.ContentLength = bodyBytes.Length;
 
+                // HttpWebRequest's async calls do not apply Timeout, so the request is aborted
+                // once it has run that long; a server that never answers then fails like one that
+                // cannot be reached.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
@@ -230,11 +237,15 @@ namespace ix_printer_dev.Services
                 var bodyBytes = Encoding.UTF8.GetBytes(jsonBody);
                 request.ContentLength = bodyBytes.Length;
 
+                // Aborted once Timeout has passed, as in AboneKontrol.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
@@ -355,11 +366,15 @@ namespace ix_printer_dev.Services
                 var bodyBytes = Encoding.UTF8.GetBytes(jsonBody);
                 request.ContentLength = bodyBytes.Length;
 
+                // Aborted once Timeout has passed, as in AboneKontrol.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
@@ -490,11 +505,15 @@ namespace ix_printer_dev.Services
                 var bodyBytes = Encoding.UTF8.GetBytes(jsonBody);
                 request.ContentLength = bodyBytes.Length;
 
+                // Aborted once Timeout has passed, as in AboneKontrol.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
@@ -566,11 +585,15 @@ namespace ix_printer_dev.Services
                 var bodyBytes = Encoding.UTF8.GetBytes(jsonBody);
                 request.ContentLength = bodyBytes.Length;
 
+                // Aborted once Timeout has passed, as in AboneKontrol.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {

@@ -6,6 +6,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using ix_printer_dev.Models;
 
@@ -67,11 +68,17 @@ namespace ix_printer_dev.Services
                 // HttpWebRequest sends headers at that point.
                 request.ContentLength = bodyBytes.Length;
 
+                // HttpWebRequest's async calls do not apply Timeout, so the request is aborted
+                // once it has run that long; a server that never answers then fails like one that
+                // cannot be reached.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var stream = await request.GetRequestStreamAsync())
                 {
                     await stream.WriteAsync(bodyBytes, 0, bodyBytes.Length);
                 }
 
+                using (zamanAsimi)
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
@@ -137,8 +144,13 @@ namespace ix_printer_dev.Services
                 request.Timeout = 300000; // 5 dakika
                 request.ReadWriteTimeout = 300000;
 
+                // As in CheckForUpdate, but only until the response starts: reading the file
+                // may take longer.
+                var zamanAsimi = new CancellationTokenSource(request.Timeout);
+                zamanAsimi.Token.Register(request.Abort);
                 using (var response = (HttpWebResponse)await request.GetResponseAsync())
                 {
+                    zamanAsimi.Dispose();
                     // ContentLength is -1 when the server sends no length, and then no progress is
                     // reported.
                     long totalBytes = response.ContentLength;
