@@ -82,16 +82,30 @@ namespace ix_printer_dev.Tests
             Assert.All(uuidler, u => Assert.Equal("onaylandi", Durum(u)["durum"]));
         }
 
+        /// <summary>Runs a CUPS admin command (cupsreject, cupsaccept) on a queue.</summary>
+        private static void Cups(string komut, string yazici)
+        {
+            var islem = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(
+                "sh", $"-c 'PATH=$PATH:/usr/sbin:/sbin {komut} {yazici}'") { UseShellExecute = false });
+            islem.WaitForExit();
+            Assert.Equal(0, islem.ExitCode);
+        }
+
         [Fact]
         public void YazdirilamayanIslerGeriKonurDigerleriOnaylanir()
         {
             PrintServiceFactory.CurrentMode = PrintMode.EscPos;
             var uuidler = _sunucu.IsEkle(_token,
-                Is(7, "Kasa", Fisler[7].Veri),
+                Is(7, "Mutfak", Fisler[7].Veri),
                 Is(7, "Yok", Fisler[7].Veri),
-                Is(9, "Mutfak", Fisler[7].Veri));
+                Is(9, "Mutfak", Fisler[7].Veri),
+                Is(4, "Kasa", Fisler[4].Veri));
 
-            var satirlar = BirTur();
+            // The spooler refuses the raw job: the slip is not printed, so it is not confirmed.
+            List<string> satirlar;
+            Cups("cupsreject", "Kasa");
+            try { satirlar = BirTur(); }
+            finally { Cups("cupsaccept", "Kasa"); }
 
             Assert.Equal("onaylandi", Durum(uuidler[0])["durum"]);
             foreach (var uuid in uuidler.Skip(1))
@@ -101,9 +115,10 @@ namespace ix_printer_dev.Tests
             }
             Assert.Contains("Bilgilendirme → Yok: yazdırılamadı, Yazıcı bulunamadı: Yok", satirlar);
             Assert.Contains("Tip 9 → Mutfak: yazdırılamadı, bilinmeyen fiş tipi", satirlar);
+            Assert.Contains("İade fişi → Kasa: yazdırılamadı, Yazıcıya gönderilemedi: Kasa", satirlar);
 
             // Still pending: the next pass tries them again.
-            Assert.Equal(2, BirTur().Count);
+            Assert.Equal(3, BirTur().Count);
         }
     }
 }

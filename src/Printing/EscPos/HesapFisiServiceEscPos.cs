@@ -175,7 +175,8 @@ namespace ix_printer_dev.Printing.EscPos
             int bosluk = ix_printer_dev.Config.CurrentFisAyarlari?.FisAltBosluk ?? 3;
             builder.Cut(bosluk);
 
-            RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray());
+            if (!RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray()))
+                throw new Exception("Yazıcıya gönderilemedi: " + yaziciAdi);
         }
     }
 }

@@ -70,7 +70,8 @@ namespace ix_printer_dev.Printing.EscPos
             int bosluk = ix_printer_dev.Config.CurrentFisAyarlari?.FisAltBosluk ?? 3;
             builder.Cut(bosluk);
 
-            RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray());
+            if (!RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray()))
+                throw new Exception("Yazıcıya gönderilemedi: " + yaziciAdi);
         }
 
         // ==================== MASA DEGISTIR ====================
@@ -126,7 +127,8 @@ namespace ix_printer_dev.Printing.EscPos
             int bosluk = ix_printer_dev.Config.CurrentFisAyarlari?.FisAltBosluk ?? 3;
             builder.Cut(bosluk);
 
-            RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray());
+            if (!RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray()))
+                throw new Exception("Yazıcıya gönderilemedi: " + yaziciAdi);
         }
 
         // ==================== MASA BIRLESTIR ====================
@@ -181,7 +183,8 @@ namespace ix_printer_dev.Printing.EscPos
             int bosluk = ix_printer_dev.Config.CurrentFisAyarlari?.FisAltBosluk ?? 3;
             builder.Cut(bosluk);
 
-            RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray());
+            if (!RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray()))
+                throw new Exception("Yazıcıya gönderilemedi: " + yaziciAdi);
         }
 
         // ==================== BILGILENDIRME ====================
@@ -227,7 +230,8 @@ namespace ix_printer_dev.Printing.EscPos
             int bosluk = ix_printer_dev.Config.CurrentFisAyarlari?.FisAltBosluk ?? 3;
             builder.Cut(bosluk);
 
-            RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray());
+            if (!RawPrinterHelper.SendBytesToPrinter(yaziciAdi, builder.ToArray()))
+                throw new Exception("Yazıcıya gönderilemedi: " + yaziciAdi);
         }
     }
 }
