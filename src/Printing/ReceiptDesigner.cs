@@ -52,9 +52,9 @@ namespace ix_printer_dev.Printing
         #region Ana Çizim Metodu
         
         /// <summary>
-        /// Sipariş fişini çizer
+        /// Sipariş fişini çizer. Returns the y below the footer, the height the slip takes.
         /// </summary>
-        public void DrawSiparisFisi(Graphics g, SiparisFisi fis)
+        public int DrawSiparisFisi(Graphics g, SiparisFisi fis)
         {
             // Each Draw step takes the current vertical position and returns the next free one.
             // The order of calls is the top-to-bottom order on the slip.
@@ -79,13 +79,12 @@ namespace ix_printer_dev.Printing
             if (!string.IsNullOrWhiteSpace(fis.Not))
             {
                 // The note block is drawn only when the order note has visible characters.
-                // CalculateReceiptHeight adds its height under the same condition, so the two
-                // checks must stay in step.
                 y = DrawSiparisNotu(g, fis.Not, y);
             }
             
             // 7. Footer
             y = DrawFooter(g, fis, y);
+            return y;
         }
         
         #endregion
@@ -392,8 +391,7 @@ namespace ix_printer_dev.Printing
         /// </summary>
         public Bitmap CreatePreviewBitmap(SiparisFisi fis)
         {
-            // The bitmap height is an estimate made before drawing. Drawn content that goes past
-            // it is cut off at the bottom edge.
+            // The bitmap is as tall as the slip measured by CalculateReceiptHeight.
             int height = CalculateReceiptHeight(fis);
             Bitmap bmp = new Bitmap(RECEIPT_WIDTH, height);
             
@@ -414,25 +412,14 @@ namespace ix_printer_dev.Printing
         /// </summary>
         private int CalculateReceiptHeight(SiparisFisi fis)
         {
-            // Fixed allowances stand in for the measured header, info block and footer. Each item
-            // is counted as a single 23 pixel line, so names that wrap onto extra lines are not
-            // counted.
-            int height = 100; // Header + bilgiler
-            
-            foreach (var urun in fis.Urunler)
+            // The slip is drawn once on a scratch bitmap, with the preview's text settings, and the
+            // height is where the drawing ends, so wrapped names and notes are counted.
+            using (Bitmap olcu = new Bitmap(RECEIPT_WIDTH, 1))
+            using (Graphics g = Graphics.FromImage(olcu))
             {
-                height += LINE_HEIGHT_NORMAL + 5; // İsim + boşluk
-                if (!string.IsNullOrWhiteSpace(urun.Not))
-                    height += LINE_HEIGHT_SMALL;
-                height += urun.Ekstralar.Count * LINE_HEIGHT_SMALL;
+                g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+                return DrawSiparisFisi(g, fis);
             }
-            
-            if (!string.IsNullOrWhiteSpace(fis.Not))
-                height += 38 + SECTION_SPACING;
-            
-            height += 60; // Footer
-            
-            return height;
         }
 
         #endregion
