@@ -685,8 +685,9 @@ namespace ix_printer_dev.Printing
                     // Gri ton hesapla (luminance)
                     int gray = (int)(pixel.R * 0.299 + pixel.G * 0.587 + pixel.B * 0.114);
                     
-                    // Threshold: 128'den küçükse siyah, değilse beyaz
-                    var newColor = gray < 128 ? System.Drawing.Color.Black : System.Drawing.Color.White;
+                    // Threshold: 128'den küçükse siyah, değilse beyaz. A mostly transparent pixel
+                    // is background, paper white, whatever its colour values.
+                    var newColor = gray < 128 && pixel.A >= 128 ? System.Drawing.Color.Black : System.Drawing.Color.White;
                     monochrome.SetPixel(x, y, newColor);
                 }
             }

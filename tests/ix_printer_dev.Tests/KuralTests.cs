@@ -114,6 +114,19 @@ namespace ix_printer_dev.Tests
             Assert.Equal(new byte[] { 0x1B, 0x64, 0x04, 0x1D, 0x56, 0x42, 0x00 }, new EscPosBuilder(YaziciModel.MM80).Cut(4).ToArray().Skip(5));
             Assert.Equal(new byte[] { 0x1B, 0x64, 0xFF, 0x1D, 0x56, 0x42, 0x00 }, new EscPosBuilder(YaziciModel.MM80).Cut(300).ToArray().Skip(5));
         }
+
+        [Fact]
+        public void ResimdeKoyuPikselBasilirSaydamZeminBosKalir()
+        {
+            using (var resim = new System.Drawing.Bitmap(10, 1)) // transparent throughout
+            {
+                resim.SetPixel(1, 0, System.Drawing.Color.Black);
+                resim.SetPixel(8, 0, System.Drawing.Color.FromArgb(40, 40, 40));
+                // Centred, GS v 0 with 2 bytes a row and 1 row, the row's bits, then left again.
+                Assert.Equal(new byte[] { 0x1B, 0x61, 0x01, 0x1D, 0x76, 0x30, 0x00, 2, 0, 1, 0, 0x40, 0x80, 0x1B, 0x61, 0x00 },
+                    new EscPosBuilder(YaziciModel.MM80).PrintImage(resim).ToArray().Skip(5));
+            }
+        }
     }
 
     public class TutarYaziylaTests
