@@ -133,6 +133,7 @@ namespace ix_printer_dev
                 path.CloseFigure();
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 e.Graphics.DrawPath(pen, path);
+                path.Dispose();
             }
         }
 

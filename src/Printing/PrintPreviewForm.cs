@@ -149,8 +149,10 @@ namespace ix_printer_dev.Printing
         {
             if (disposing)
             {
-                // The fonts created for the label and buttons are not released here, only the
-                // preview bitmap.
+                // The fonts created for the label and buttons are released with the preview bitmap.
+                lblInfo.Font.Dispose();
+                btnYazdir.Font.Dispose();
+                btnKapat.Font.Dispose();
                 _previewBitmap?.Dispose();
             }
             base.Dispose(disposing);

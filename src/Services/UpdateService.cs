@@ -284,8 +284,10 @@ if %ERRORLEVEL% EQU 0 (
 del ""%~f0"" > nul 2>&1
 ";
 
-            // Batch dosyasını UTF-8 with BOM ile kaydet (Türkçe karakter desteği)
-            File.WriteAllText(updateBatPath, batContent, new System.Text.UTF8Encoding(true));
+            // Batch dosyasını UTF-8 ile kaydet (Türkçe karakter desteği). There is no byte-order
+            // mark, which cmd would read as part of "@echo off"; chcp 65001 on the second line
+            // makes it read the lines after it as UTF-8.
+            File.WriteAllText(updateBatPath, batContent, new System.Text.UTF8Encoding(false));
 
             // UseShellExecute lets the .bat run through the shell with its own window, which stays
             // open on failure because of the pause.
