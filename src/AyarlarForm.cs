@@ -343,7 +343,7 @@ namespace ix_printer_dev
                     // Seçilen modu ayarla
                     PrintServiceFactory.SetMode(selectedMode);
                     // The window's own mode list follows, so the shown and the used mode agree.
-                    cmbYazdirmaModu.SelectedIndex = cmbMode.SelectedIndex == 1 ? 1 : 0;
+                    cmbYazdirmaModu.SelectedIndex = selectedMode == PrintMode.EscPos ? 1 : 0;
 
                     // Only the print call is guarded. Any exception it throws is shown by message
                     // and is not rethrown, so the settings window stays open.
