@@ -110,7 +110,7 @@ namespace ix_printer_dev
             lblVersiyon.ForeColor = MetinAcik;
             lblVersiyon.Font = new Font("Segoe UI", 8F);
             // This overrides the version text set in InitializeComponent.
-            lblVersiyon.Text = "v20260422";
+            lblVersiyon.Text = "v" + AppInfo.Version;
         }
 
         private void DrawCardBorder(object sender, PaintEventArgs e)

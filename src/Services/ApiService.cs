@@ -43,7 +43,7 @@ namespace ix_printer_dev.Services
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Accept = "application/json";
-                request.UserAgent = "IX-Printer/20260422";
+                request.UserAgent = $"IX-Printer/{AppInfo.Version}";
                 request.Headers.Add("Authorization", "Bearer YOUR_API_TOKEN");
                 // Both limits are in milliseconds, so 15000 is 15 seconds for connecting and for
                 // each read or write on the stream.
@@ -229,7 +229,7 @@ namespace ix_printer_dev.Services
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Accept = "application/json";
-                request.UserAgent = "IX-Printer/20260422";
+                request.UserAgent = $"IX-Printer/{AppInfo.Version}";
                 request.Headers.Add("Authorization", "Bearer YOUR_API_TOKEN");
                 request.Timeout = 15000;
                 request.ReadWriteTimeout = 15000;
@@ -358,7 +358,7 @@ namespace ix_printer_dev.Services
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Accept = "application/json";
-                request.UserAgent = "IX-Printer/20260422";
+                request.UserAgent = $"IX-Printer/{AppInfo.Version}";
                 request.Headers.Add("Authorization", "Bearer YOUR_API_TOKEN");
                 request.Timeout = 15000;
                 request.ReadWriteTimeout = 15000;
@@ -497,7 +497,7 @@ namespace ix_printer_dev.Services
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Accept = "application/json";
-                request.UserAgent = "IX-Printer/20260422";
+                request.UserAgent = $"IX-Printer/{AppInfo.Version}";
                 request.Headers.Add("Authorization", "Bearer YOUR_API_TOKEN");
                 request.Timeout = 15000;
                 request.ReadWriteTimeout = 15000;
@@ -577,7 +577,7 @@ namespace ix_printer_dev.Services
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Accept = "application/json";
-                request.UserAgent = "IX-Printer/20260422";
+                request.UserAgent = $"IX-Printer/{AppInfo.Version}";
                 request.Headers.Add("Authorization", "Bearer YOUR_API_TOKEN");
                 request.Timeout = 15000;
                 request.ReadWriteTimeout = 15000;
