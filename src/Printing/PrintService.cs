@@ -29,7 +29,7 @@ namespace ix_printer_dev.Printing
 
         // Font boyutları - Genişlik için optimize
         // Arial yerine Segoe UI kullanıyoruz (Daha modern ve okunabilir, Türkçe desteği tam)
-        private Font FontMasaSmall;
+        private Font FontMasa;
         private Font FontBilgi;
         private Font FontBilgiBold;
         private Font FontUrun;
@@ -52,7 +52,7 @@ namespace ix_printer_dev.Printing
                 // 80mm Termal - Geniş alan var, rahat fontlar
                 RECEIPT_WIDTH = 290;
                 MARGIN = 8;
-                FontMasaSmall = new Font(FONT_NAME, 20F, FontStyle.Bold); // Masa numarası daha büyük
+                FontMasa = new Font(FONT_NAME, 20F, FontStyle.Bold); // Masa numarası daha büyük
                 FontBilgi = new Font(FONT_NAME, 10F, FontStyle.Regular);
                 FontBilgiBold = new Font(FONT_NAME, 10F, FontStyle.Bold);
                 FontUrun = new Font(FONT_NAME, 14F, FontStyle.Bold); // Ürünler okunaklı
@@ -66,7 +66,7 @@ namespace ix_printer_dev.Printing
                 // 58mm Termal - Sınırlı alan
                 RECEIPT_WIDTH = 200;
                 MARGIN = 5;
-                FontMasaSmall = new Font(FONT_NAME, 14F, FontStyle.Bold);
+                FontMasa = new Font(FONT_NAME, 14F, FontStyle.Bold);
                 FontBilgi = new Font(FONT_NAME, 8F, FontStyle.Regular);
                 FontBilgiBold = new Font(FONT_NAME, 8F, FontStyle.Bold);
                 FontUrun = new Font(FONT_NAME, 11F, FontStyle.Bold);
@@ -84,7 +84,7 @@ namespace ix_printer_dev.Printing
         /// </summary>
         private void DisposeFonts()
         {
-            FontMasaSmall?.Dispose();
+            FontMasa?.Dispose();
             FontBilgi?.Dispose();
             FontBilgiBold?.Dispose();
             FontUrun?.Dispose();
@@ -146,17 +146,13 @@ namespace ix_printer_dev.Printing
                     pd.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
 
                     // Kağıt boyutu (80mm: 302, 58mm: 210 genişlik, 1200 yükseklik)
-                    int paperHeight = (model == YaziciModel.MM80) ? 302 : 210;
-                    pd.DefaultPageSettings.PaperSize = new PaperSize("Receipt", paperHeight, 1200);
+                    int paperWidth = (model == YaziciModel.MM80) ? 302 : 210;
+                    pd.DefaultPageSettings.PaperSize = new PaperSize("Receipt", paperWidth, 1200);
                     pd.PrintPage += PrintPage_SiparisFisi;
                     pd.Print();
                 }
 
                 return true;
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally
             {
@@ -182,7 +178,7 @@ namespace ix_printer_dev.Printing
             _currentY = 5;
 
             // Satır aralığı
-            float spacing = (_yaziciModel == YaziciModel.MM80) ? 2 : 2;
+            float spacing = 2;
 
             // === YAZDIRMA SAYACI (sağ üst köşe) ===
             string counter = $"#{_printNumber}";
@@ -194,10 +190,10 @@ namespace ix_printer_dev.Printing
 
             // === MASA BİLGİSİ (TAM ORTALI) ===
             string masaAdi = _siparisFisi.MasaAdi ?? "MASA ?";
-            DrawCenteredText(g, masaAdi, FontMasaSmall);
+            DrawCenteredText(g, masaAdi, FontMasa);
             // Advances by the font's line height, so a table name that wraps or overflows the
             // width is not accounted for.
-            _currentY += FontMasaSmall.GetHeight(g) + spacing;
+            _currentY += FontMasa.GetHeight(g) + spacing;
 
             // === GARSON VE TARİH BİLGİSİ ===
             string garsonText = "Garson: " + (_siparisFisi.GarsonAdi ?? "-");
@@ -248,7 +244,7 @@ namespace ix_printer_dev.Printing
         private void DrawUrunSatiri(Graphics g, SiparisKalemi urun, float spacing)
         {
             // Miktar - Ürün adı (büyük, kalın)
-            string miktarStr = FormatMiktar((decimal)urun.Miktar);
+            string miktarStr = FormatMiktar(urun.Miktar);
             string urunAdi = urun.UrunAdi ?? "";
             string satir = $"{miktarStr}  {urunAdi}";
 
@@ -277,7 +273,7 @@ namespace ix_printer_dev.Printing
                     // Bacon".
                     if (ekstra.Miktar > 1)
                     {
-                        string miktarEkstra = FormatMiktar((decimal)ekstra.Miktar);
+                        string miktarEkstra = FormatMiktar(ekstra.Miktar);
                         ekstraText = $"   -> {miktarEkstra} {ekstra.Ad}";
                     }
                     else
