@@ -134,8 +134,7 @@ namespace ix_printer_dev.Printing
             try
             {
                 // Yazıcı kontrolü (tam ad eşleşmesi)
-                bool printerExists = PrinterExists(yaziciAdi);
-                if (!printerExists)
+                if (!PrinterExists(yaziciAdi))
                 {
                     throw new Exception($"Yazıcı bulunamadı: {yaziciAdi}");
                 }
@@ -337,11 +336,10 @@ namespace ix_printer_dev.Printing
         private void DrawUrunBaslik(Graphics g, Font font)
         {
             // These offsets must match DrawUrunSatiri so headers sit over their columns. At 58 mm:
-            // toplamX = 200 - 2 - 50 = 148, fiyatX = 145, adetX = 145 - 68 = 77.
+            // toplamX = 200 - 2 - 50 = 148, fiyatX = 145, adetBaslangicX = 145 - 68 = 77.
             float toplamX = RECEIPT_WIDTH - MARGIN - 50;  // Toplam sol pozisyonu
             float fiyatX = toplamX - 3;                   // Fiyat sağ kenarı (3px boşluk)
-            float adetX = fiyatX - 45 - 3 - 20;           // Adet sol pozisyonu (genişlik: 20px)
-            float adetBaslangicX = adetX;                  // Adet sütun başlangıcı
+            float adetBaslangicX = fiyatX - 45 - 3 - 20;  // Adet sütun başlangıcı (genişlik: 20px)
 
             // "Ürün" başlığı - sol
             g.DrawString("Ürün", font, Brushes.Black, MARGIN, _currentY);
@@ -378,10 +376,10 @@ namespace ix_printer_dev.Printing
             float toplamX = RECEIPT_WIDTH - MARGIN - 50;  // Toplam sol pozisyonu: 237
             float fiyatX = toplamX - 3;                   // Fiyat sağ kenarı: 234
             float adetBaslangicX = fiyatX - 45 - 3 - 20;  // Adet sütun başlangıcı: 166
-            float aralikPx = 20;                          // Adet hücresi genişliği: 20px
+            float adetGenislikPx = 20;                    // Adet hücresi genişliği: 20px
             // The name limit leaves 3 px before the Adet cell. At 80 mm this is 166 - 3 - 3 = 160
             // px; at 58 mm it is 77 - 2 - 3 = 72 px.
-            float ustBosluk = adetBaslangicX - MARGIN - 3; // Ürün adının azami genişliği
+            float urunAdiMaxW = adetBaslangicX - MARGIN - 3; // Ürün adının azami genişliği
 
             // 1. ÜRÜN ADI - SOL HİZALI (çok satır desteği)
             string urunAdi = urun.UrunAdi ?? "";
@@ -389,7 +387,7 @@ namespace ix_printer_dev.Printing
             float lineHeight = font.GetHeight(g); // Bir satırın yüksekliği
             
             // Ürün adı genişliği hücre genişliğini aşarsa çok satıra yay
-            if (adSizeTest.Width > ustBosluk)
+            if (adSizeTest.Width > urunAdiMaxW)
             {
                 // Word wrap - Satır satır yaz
                 float adX = MARGIN;
@@ -403,7 +401,7 @@ namespace ix_printer_dev.Printing
                     SizeF testBoyut = g.MeasureString(testSatiri, font);
                     
                     // Satır sınırını aştı, çiz ve yeni satıra geç
-                    if (testBoyut.Width > ustBosluk && !string.IsNullOrEmpty(satirMetni))
+                    if (testBoyut.Width > urunAdiMaxW && !string.IsNullOrEmpty(satirMetni))
                     {
                         g.DrawString(satirMetni, font, Brushes.Black, adX, adY);
                         adY += lineHeight; // Sonraki satırın Y koordinatı
@@ -429,12 +427,11 @@ namespace ix_printer_dev.Printing
 
             // 2. ADET - ORTALANMIŞ HIZALI
             // Adet genişliğine göre (20px) hücre içinde ortalanır
-            int miktar = urun.Miktar;
-            string adetStr = miktar.ToString();
+            string adetStr = urun.Miktar.ToString();
             SizeF adetSize = g.MeasureString(adetStr, font);
             // The quantity is centred on the middle of the 20 px cell. Example: a start of 166
             // puts the centre at 176.
-            float adetMerkezX = adetBaslangicX + (aralikPx / 2);
+            float adetMerkezX = adetBaslangicX + (adetGenislikPx / 2);
             float adetCizimX = adetMerkezX - (adetSize.Width / 2);
             g.DrawString(adetStr, font, Brushes.Black, adetCizimX, _currentY);
 
@@ -453,7 +450,7 @@ namespace ix_printer_dev.Printing
             g.DrawString(toplamStr, font, Brushes.Black, RECEIPT_WIDTH - MARGIN - toplamSize.Width, _currentY);
             
             // Çok satırlı ise _currentY'yi güncelle
-            if (adSizeTest.Width > ustBosluk)
+            if (adSizeTest.Width > urunAdiMaxW)
             {
                 // This repeats the word-wrap loop above only to count lines. Both loops must keep
                 // the same split and width test, or the next row will overlap or leave a gap.
@@ -466,7 +463,7 @@ namespace ix_printer_dev.Printing
                     string testSatiri = string.IsNullOrEmpty(satirMetni) ? kelime : satirMetni + " " + kelime;
                     SizeF testBoyut = g.MeasureString(testSatiri, font);
                     
-                    if (testBoyut.Width > ustBosluk && !string.IsNullOrEmpty(satirMetni))
+                    if (testBoyut.Width > urunAdiMaxW && !string.IsNullOrEmpty(satirMetni))
                     {
                         satirSayisi++;
                         satirMetni = kelime;
