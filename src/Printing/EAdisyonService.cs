@@ -511,12 +511,12 @@ namespace ix_printer_dev.Printing
             _currentY += 5;
             // The bottom feed is FisAltBosluk times 20 units, or 60 when no settings are loaded.
             // The white line draws nothing visible; it only spans the gap.
-            int kucukCizgiYonlendirme = (Config.CurrentFisAyarlari?.FisAltBosluk ?? 3) * 20;
+            int altBosluk = (Config.CurrentFisAyarlari?.FisAltBosluk ?? 3) * 20;
             using (Pen cizgiPen = new Pen(Color.White, 1))
             {
-                g.DrawLine(cizgiPen, RECEIPT_WIDTH / 2, _currentY, RECEIPT_WIDTH / 2, _currentY + kucukCizgiYonlendirme);
+                g.DrawLine(cizgiPen, RECEIPT_WIDTH / 2, _currentY, RECEIPT_WIDTH / 2, _currentY + altBosluk);
             }
-            _currentY += kucukCizgiYonlendirme;
+            _currentY += altBosluk;
 
             // A one-pixel black dot below the gap gives the page visible content at that height,
             // so the feed space is not trimmed before the paper is cut.
@@ -537,12 +537,12 @@ namespace ix_printer_dev.Printing
             float colKdvWidth = 25;
             float colFiyatWidth = 40;
             float colAdetWidth = 20;
-            float margin = 3;
+            float colGap = 3;
             float rightEdge = RECEIPT_WIDTH - MARGIN;
             
             // Sabit pozisyonlar
-            float colKdvStart = rightEdge - colToplamWidth - margin - colKdvWidth - margin;
-            float colFiyatStart = colKdvStart - colFiyatWidth - margin;
+            float colKdvStart = rightEdge - colToplamWidth - colGap - colKdvWidth - colGap;
+            float colFiyatStart = colKdvStart - colFiyatWidth - colGap;
             float colAdetStart = colFiyatStart - colAdetWidth;
             
             // BAŞLIK ÇİZİMİ
@@ -569,16 +569,16 @@ namespace ix_printer_dev.Printing
             float colKdvWidth = 25;
             float colFiyatWidth = 40;
             float colAdetWidth = 20;
-            float margin = 3;
+            float colGap = 3;
             float rightEdge = RECEIPT_WIDTH - MARGIN;
             
             // Sabit pozisyonlar
-            float colKdvStart = rightEdge - colToplamWidth - margin - colKdvWidth - margin;
-            float colFiyatStart = colKdvStart - colFiyatWidth - margin;
+            float colKdvStart = rightEdge - colToplamWidth - colGap - colKdvWidth - colGap;
+            float colFiyatStart = colKdvStart - colFiyatWidth - colGap;
             float colAdetStart = colFiyatStart - colAdetWidth;
             
             // Ürün adı alanı = soldan başlayıp adet sütununa kadar
-            float colProductWidth = colAdetStart - MARGIN - margin;
+            float colProductWidth = colAdetStart - MARGIN - colGap;
             
             // Ürün adı
             string urunAdi = kalem.UrunAdi ?? "";
@@ -626,9 +626,9 @@ namespace ix_printer_dev.Printing
             }
             
             // ADET - Ad sütununun merkezi
-            string sayacStr = kalem.Miktar % 1 == 0 ? ((int)kalem.Miktar).ToString() : kalem.Miktar.ToString("0.##");
-            SizeF sayacSize = g.MeasureString(sayacStr, font);
-            g.DrawString(sayacStr, font, Brushes.Black, colAdetStart + (colAdetWidth - sayacSize.Width) / 2, _currentY);
+            string adetStr = kalem.Miktar % 1 == 0 ? ((int)kalem.Miktar).ToString() : kalem.Miktar.ToString("0.##");
+            SizeF adetSize = g.MeasureString(adetStr, font);
+            g.DrawString(adetStr, font, Brushes.Black, colAdetStart + (colAdetWidth - adetSize.Width) / 2, _currentY);
             
             // FİYAT - Fiyat sütununun merkezi
             string fiyatStr = FormatParaKisa(kalem.BirimFiyat);
