@@ -140,7 +140,7 @@ namespace ix_printer_dev
         }
 
         /// <summary>
-        /// ✅ API Key ve diğer ayarları yükle
+        /// API Key ve diğer ayarları yükle
         /// </summary>
         private void LoadSettings()
         {
@@ -149,7 +149,7 @@ namespace ix_printer_dev
 
             if (!string.IsNullOrWhiteSpace(apiKey))
             {
-                // ✅ Kısmen gizle (örn: A1B2C3D4****)
+                // Kısmen gizle (örn: A1B2C3D4****)
                 string goster = apiKey.Length > 4
                     ? apiKey.Substring(0, 4) + new string('*', apiKey.Length - 4)
                     : apiKey;
