@@ -180,10 +180,9 @@ namespace ix_printer_dev
             cmbYazdirmaModu.Items.Add("GDI+ (Profesyonel Tasarım)");
             cmbYazdirmaModu.Items.Add("ESC/POS (Hızlı)");
 
-            var currentMode = PrintServiceFactory.CurrentMode;
             // Index 1 means EscPos and anything else means GdiPlus. This mapping must match the
             // one in cmbYazdirmaModu_SelectedIndexChanged and in the test dialog.
-            cmbYazdirmaModu.SelectedIndex = currentMode == PrintMode.EscPos ? 1 : 0;
+            cmbYazdirmaModu.SelectedIndex = PrintServiceFactory.CurrentMode == PrintMode.EscPos ? 1 : 0;
         }
 
         /// <summary>

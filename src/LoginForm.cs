@@ -209,9 +209,8 @@ namespace ix_printer_dev
                         }
                         else
                         {
-                            int actualCursor = cursor;
-                            if (actualCursor <= _actualApiKey.Length)
-                                _actualApiKey = _actualApiKey.Remove(actualCursor, deleteCount);
+                            if (cursor <= _actualApiKey.Length)
+                                _actualApiKey = _actualApiKey.Remove(cursor, deleteCount);
                         }
                     }
                     else if (deleteCount < 0)

@@ -41,8 +41,7 @@ namespace ix_printer_dev.Printing
             {
                 // The day is checked on each call rather than by a timer, so the first number
                 // taken after local midnight clears every printer's count.
-                DateTime today = DateTime.Today;
-                string todayStr = today.ToString("yyyy-MM-dd");
+                string todayStr = DateTime.Today.ToString("yyyy-MM-dd");
 
                 // Gün değiştiyse sayaçları bellek üzerinde sıfırla
                 if (_lastDateStr != todayStr)

@@ -123,8 +123,7 @@ namespace ix_printer_dev.Printing
             pictureBox.Image = _previewBitmap;
             
             // Form boyutunu fiş boyutuna göre ayarla
-            int formHeight = Math.Min(_previewBitmap.Height + 150, 800);
-            this.Height = formHeight;
+            this.Height = Math.Min(_previewBitmap.Height + 150, 800);
         }
         
         private void BtnYazdir_Click(object sender, EventArgs e)
