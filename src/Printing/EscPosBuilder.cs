@@ -414,15 +414,15 @@ namespace ix_printer_dev.Printing
         #region Tablo Desteği
 
         /// <summary>
-        /// Tablo satırı yaz (4 kolon - SİPARİŞ FİŞİ için)
+        /// Tablo satırı yaz (4 kolon - HESAP FİŞİ için)
         /// </summary>
         public EscPosBuilder TableRow4(string col1, string col2, string col3, string col4)
         {
-            // Kolonlar: ÜRÜNLER(kalan), EXTRA(4), NORMAL(8), TOPLAM(10)
+            // Kolonlar: ÜRÜNLER(kalan), ADET(4), FİYAT(8), TOPLAM(10)
             // 80mm: 48 char, 58mm: 32 char
             int total = _charsPerLine;
-            int c2 = 4;  // EXTRA
-            int c3 = 8;  // NORMAL
+            int c2 = 4;  // ADET
+            int c3 = 8;  // FİYAT
             int c4 = 10; // TOPLAM
             // 48 − 22 leaves 26 columns for the name on 80 mm and 32 − 22 leaves 10 on 58 mm.
             int c1 = total - c2 - c3 - c4; // ÜRÜNLER = kalan
@@ -437,15 +437,15 @@ namespace ix_printer_dev.Printing
         }
 
         /// <summary>
-        /// Tablo satırı yaz (5 kolon - indirimli fiyatlar için)
+        /// Tablo satırı yaz (5 kolon - KDV oranlı E-Adisyon için)
         /// </summary>
         public EscPosBuilder TableRow5(string col1, string col2, string col3, string col4, string col5)
         {
-            // Kolonlar: ÜRÜNLER(kalan), EXTRA(4), BİRİM(7), İNDİRİM(4), TOPLAM(9)
+            // Kolonlar: ÜRÜNLER(kalan), ADET(4), BİRİM(7), KDV(4), TOPLAM(9)
             int total = _charsPerLine;
-            int c2 = 4;  // EXTRA
+            int c2 = 4;  // ADET
             int c3 = 7;  // BİRİM  
-            int c4 = 4;  // İNDİRİM
+            int c4 = 4;  // KDV
             int c5 = 9;  // TOPLAM
             // 48 − 24 leaves 24 name columns on 80 mm and 8 on 58 mm.
             int c1 = total - c2 - c3 - c4 - c5; // ÜRÜNLER
